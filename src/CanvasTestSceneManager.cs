@@ -1,0 +1,12 @@
+/*
+ * Freezes scaled time at start, while unscaled UI animations keep running.
+ */
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+
+public class CanvasTestSceneManager : MonoBehaviour {
+	private void Start () {
+		Time.timeScale = 0;
+	}
+}

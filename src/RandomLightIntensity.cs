@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RandomLightIntensity : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	}
+}
