@@ -23,8 +23,8 @@ public class AppStoreShopItem : BaseBehaviour {
 
 			PurchaseSystem.Instance.Purchase (appStoreId, delegate () {
 				// Success
-				InventorySystem.Instance.Add (Item.TheCoin, coinAmount);
-				InventorySystem.Instance.SetValue (Item.HaveMadeAppStorePurchase, 1);
+				InventorySystem.Instance.Add (ItemId.Coin, coinAmount);
+				InventorySystem.Instance.SetValue (ItemId.HaveMadeAppStorePurchase, 1);
 				InventorySystem.Instance.Save ();
 				AlertBox.Instance.Hide ();
 			}, delegate (string err) {

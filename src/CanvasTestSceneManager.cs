@@ -2,7 +2,6 @@
  * Freezes scaled time at start, while unscaled UI animations keep running.
  */
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 
 public class CanvasTestSceneManager : MonoBehaviour {

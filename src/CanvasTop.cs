@@ -93,7 +93,7 @@ public class CanvasTop : BaseBehaviour
 
     private void InventorySystem_Instance_InventoryChanged(object sender, InventoryChangedEventArgs e)
     {
-        if (e.Field == BaseSavableFields.Coins) {
+        if (e.Field == ItemId.Coin) {
             // A world scale whose magnitude is 0.1 or less means the bar is effectively invisible,
             // so the balance is written at once instead of counted.
             if (this.gameObject.transform.lossyScale.magnitude > 0.1f) {
@@ -253,7 +253,7 @@ public class CanvasTop : BaseBehaviour
         }
 
         if (!animated) {
-            this.coinText.text = InventorySystem.Instance.ReadValue(BaseSavableFields.Coins).ToString();
+            this.coinText.text = InventorySystem.Instance.ReadValue(ItemId.Coin).ToString();
         } else {
             int fromValue;
             // The count starts from the number currently shown; if the text doesn't parse, the new
@@ -262,7 +262,7 @@ public class CanvasTop : BaseBehaviour
                 // StopAllCoroutines halts every coroutine on this component, which covers a
                 // previous count and also any pointing-help animation in progress.
                 StopAllCoroutines();
-                this.StartCoroutine(this.UpdateCoroutine(fromValue, InventorySystem.Instance.ReadValue(BaseSavableFields.Coins)));
+                this.StartCoroutine(this.UpdateCoroutine(fromValue, InventorySystem.Instance.ReadValue(ItemId.Coin)));
             } else {
                 this.UpdateView(false);
             }

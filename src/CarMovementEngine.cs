@@ -88,7 +88,7 @@ public class CarMovementEngine : MonoBehaviour {
         }
     }
 
-    public void SetDestination(Transform[] points, int currentTargetIndex)
+    public void SetDestination(Transform[] points, int currentTargetIndex = 0)
     {
         if (points == null) {
             throw new ArgumentNullException("points");

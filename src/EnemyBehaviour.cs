@@ -179,7 +179,7 @@ public class EnemyBehaviour : GameCharacter, IDeadable, IElectrocutable {
 			rigidBodyComponent.isKinematic = false;
         }
 		// Pushes the body away from the hero, so a hero must exist.
-		Kill((transform.position - GameManager.Instance.hero.transform.position).normalized, contactPoint, KillType.ByPlayer);
+		Kill((transform.position - GameManager.Instance.hero.transform.position).normalized, contactPoint, KillType.ByArrow);
         
         return true;
     }

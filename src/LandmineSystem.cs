@@ -63,7 +63,7 @@ public class LandmineSystem : MonoBehaviour
         {
             leftMine = null;
             //Deduct landmine from inventory
-            InventorySystem.Instance.Deduct(InventorySystem.enumInventory.Landmine, 1);
+            InventorySystem.Instance.Deduct(ItemId.Landmine, 1);
             InventorySystem.Instance.Save();
             // minesForThisGame was already lowered for each mine placed. With an inventory of 3
             // the game places left, right and one replacement, then no more.
@@ -76,7 +76,7 @@ public class LandmineSystem : MonoBehaviour
         {
             rightMine = null;
             //Deduct landmine from inventory
-            InventorySystem.Instance.Deduct(InventorySystem.enumInventory.Landmine, 1);
+            InventorySystem.Instance.Deduct(ItemId.Landmine, 1);
             InventorySystem.Instance.Save();
             if (minesForThisGame > 0)
             {
@@ -87,7 +87,7 @@ public class LandmineSystem : MonoBehaviour
 
     private void GameManager_GameStarted(object sender, EventArgs e)
     {
-        minesForThisGame = InventorySystem.Instance.ReadValue(InventorySystem.enumInventory.Landmine);
+        minesForThisGame = InventorySystem.Instance.ReadValue(ItemId.Landmine);
         //Run the coroutene
         StopAllCoroutines();
         StartCoroutine(GameStartedCoroutine());

@@ -365,7 +365,7 @@ public class NpcManager : MonoBehaviour
         if (enemyBehaviour != null)
         {
             enemyBehaviour.nextWaypoint =
-                spawnPoint.nextWayPoints[UnityEngine.Random.Range(0, this.spawnPoints.Length)];
+                spawnPoint.nextWayPoints[UnityEngine.Random.Range(0, spawnPoint.nextWayPoints.Length)];
         }
 
         if (character.isHuman && !this.everSpawnHuman)

@@ -51,7 +51,7 @@ namespace Dalraria.LambdaClient
 			//add all headers BEFORE signing is totally completed
 			var headers = new System.Collections.Generic.Dictionary<string, string>();
 			headers.Add("X-Amz-Content-SHA256", bodyHash);
-			headers.Add("content-length", jsonContents.Length.ToString());
+			headers.Add("content-length", System.Text.Encoding.UTF8.GetByteCount(jsonContents).ToString());
 			headers.Add("content-type", "application/json");
 
 			// first make the signature
