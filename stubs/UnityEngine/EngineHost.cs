@@ -89,9 +89,13 @@ namespace UnityEngine
             Input.tapped = false;
         }
 
+        /// <summary>OnApplicationQuit, then the scene is unloaded: every script disabled, then destroyed.</summary>
         public static void Quit()
         {
             Broadcast("OnApplicationQuit");
+            var scripts = objects.Where(go => go.InScene).SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
+            foreach (var behaviour in scripts) Disable(behaviour);
+            foreach (var behaviour in scripts.Where(b => b.awoken)) { Send(behaviour, "OnDestroy"); behaviour.awoken = false; }
             foreach (var go in objects.ToList()) if (go.transform.parent == null && go.InScene) DestroyNow(go);
         }
 
@@ -215,8 +219,8 @@ namespace UnityEngine
             if (obj.destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform) DestroyNow(child.gameObject);
                 foreach (var component in go.components.ToList()) if (!(component is Transform)) DestroyNow(component);
+                foreach (Transform child in go.transform) DestroyNow(child.gameObject);
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 go.transform.destroyed = true;
                 go.destroyed = true;

@@ -98,8 +98,16 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        private static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
-        internal static void Reset() { touching = new HashSet<(Collider, Collider)>(); }
+        internal static void Reset() { touching = new HashSet<(Collider, Collider)>(); ignoredLayers = new HashSet<(int, int)>(); }
+
+        /// <summary>The project's layer collision matrix, which the host sets as the editor would.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2)
+        {
+            ignoredLayers.Add((layer1, layer2));
+            ignoredLayers.Add((layer2, layer1));
+        }
 
         internal static void Simulate(float dt)
         {
@@ -130,7 +138,7 @@ namespace UnityEngine
                 {
                     Collider a = colliders[i], b = colliders[j];
                     Rigidbody bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
-                    if (bodyA == null && bodyB == null || bodyA == bodyB) continue;
+                    if (bodyA == null && bodyB == null || bodyA == bodyB || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && (bodyA == null || bodyA.isKinematic) && (bodyB == null || bodyB.isKinematic)) continue;
                     if (!Overlap(a, bodyA, b, bodyB, out var point)) continue;
