@@ -117,7 +117,7 @@ public static class LabScene
         var settings = Prefab("SettingsMenu", typeof(RectTransform), typeof(SettingsMenu));
         Make(settings.transform, "MusicVolumeSlider", typeof(Slider));
         Make(settings.transform, "SoundVolumeSlider", typeof(Slider));
-        Make(settings.transform, "DeviceVibrationToggle", typeof(Toggle));
+        Make(settings.transform, "DeviceVibrationToggle", typeof(Toggle)).GetComponent<Toggle>().isOn = true;
         Make(settings.transform, "SaveButton", typeof(Button), typeof(Image)).GetComponent<Button>().onClick.AddListener(settings.GetComponent<SettingsMenu>().SaveButton_Click);
         var help = Prefab("PointingHelp", typeof(RectTransform));
         Make(help.transform, "Button", typeof(Button), typeof(Image));

@@ -249,7 +249,8 @@ public class ScorePadController : BaseBehaviour
 	
 	/// <summary>
 	/// Swaps the score content for a message: hides labels and buttons, records which record
-	/// markers were visible, saves the current title, then writes the new title and text. With
+	/// markers were visible and saves the current title unless a message already shows, then
+	/// writes the new title and text. With
 	/// withOkButton false the message cannot be dismissed until a later DisplayMessage shows the
 	/// button.
 	/// </summary>
@@ -267,16 +268,18 @@ public class ScorePadController : BaseBehaviour
 		this.totalScoreLabel.SetActive(false);
 		
 		// These states must be read before the SetActive(false) calls below, or ClearMessage would
-		// restore every marker as hidden.
+		// restore every marker as hidden; a message already showing keeps what it saved.
+		if (!transform.Find("MessageLabel").gameObject.activeSelf) {
 		newHighScoreStickerActive = transform.Find("NewHighScoreSticker").gameObject.activeSelf;
 		newBestTimeActive = transform.Find ("NewBestTimeTicker").gameObject.activeSelf;
 		yourBestLabelActive = transform.Find ("YourBestLabel").gameObject.activeSelf;
+		dialogTitleBeforeShowingMessage = transform.Find("TitleLabel").GetComponent<Text>().text;
+		}
 		
 		transform.Find("NewHighScoreSticker").gameObject.SetActive(false);
 		transform.Find ("NewBestTimeTicker").gameObject.SetActive (false);
 		transform.Find ("YourBestLabel").gameObject.SetActive (false);
 
-		dialogTitleBeforeShowingMessage = transform.Find("TitleLabel").GetComponent<Text>().text;
 		transform.Find("TitleLabel").GetComponent<Text>().text = title;
 		transform.Find("MessageLabel").gameObject.SetActive(true);
 		transform.Find("MessageLabel").gameObject.GetComponent<Text>().text = message;

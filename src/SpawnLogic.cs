@@ -13,7 +13,7 @@ public class SpawnLogic
     private const float bonusInterval = 30f;
     private const float bonusDelayAfterPerformed = 20f;
 
-    private float nextBonusTime;
+    private float nextBonusTime = firstBonusTime;
     private int bonusIndex;
     private float lastGameTime;
 

@@ -80,6 +80,7 @@ namespace UnityEngine
                 Physics.Simulate(Time.fixedDeltaTime);
             }
             Time.deltaTime = frameDelta;
+            SendStarts();
             Broadcast("Update");
             ResumeCoroutines(false);
             Broadcast("LateUpdate");
