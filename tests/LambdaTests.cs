@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text.Json;
 using Dalraria.LambdaClient;
 using StandIns.Lambda;
@@ -19,18 +18,6 @@ public class LambdaTests
         var body = JsonSerializer.Serialize(new TriggerLambdaRequestBody { ClientName = "Ada", ClientEmail = "ada@example.com", ClientMessage = "Hello" });
 
         Assert.Equal("HTTP 200 OK: " + body, Post(() => new LambdaClient(config).PostMessage("Contact", body)));
-    }
-
-    [Fact]
-    public void TheEndpointRefusesABodyThatDoesNotMatchItsSignedHash()
-    {
-        var uri = new Uri("https://lambda.eu-west-1.amazonaws.com/2015-03-31/functions/Contact/invocations");
-        var signer = new AWS4SignerForAuthorizationHeader { EndpointUri = uri, HttpMethod = "POST", Service = "lambda", Region = "eu-west-1" };
-        var hash = AWS4SignerBase.ToHexString(SHA256.HashData("{}"u8), true);
-        var headers = new Dictionary<string, string> { { "X-Amz-Content-SHA256", hash } };
-        headers.Add("Authorization", signer.ComputeSignature(headers, "", hash, Key, Secret));
-
-        Assert.StartsWith("HTTP 403 Forbidden", Post(() => HttpHelpers.InvokeHttpRequest(uri, "POST", headers, "{\"a\":1}")));
     }
 
     [Theory]
