@@ -29,19 +29,10 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) { EngineHost.ScheduleDestroy(obj, t); }
         internal Object CloneObject() { var copy = (Object)this.MemberwiseClone(); return copy; }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, worldPositionStays, null);
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, null, false, Tuple.Create(position, rotation));
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Cloner.Instantiate(original, null, false, Tuple.Create(position, rotation));
+            return Cloner.Instantiate(original, Tuple.Create(position, rotation));
         }
     }
 
@@ -94,9 +85,7 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine coroutine) { if (coroutine != null) coroutine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineHost.coroutines) if (c.routine == routine) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in EngineHost.coroutines) if (c.owner == (object)this) c.done = true; }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -126,9 +115,6 @@ namespace UnityEngine
         private Transform transformValue;
 
         public int layer;
-        public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -196,7 +182,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type) { return this.components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T[] GetComponents<T>() { return this.components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>()

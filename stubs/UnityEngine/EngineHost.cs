@@ -65,7 +65,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
             Time.unscaledTime += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -278,14 +277,13 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
+        internal static int frameCount;
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
 
         internal static void Reset()
         {
-            time = unscaledTime = deltaTime = unscaledDeltaTime = 0f;
+            time = unscaledTime = deltaTime = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
@@ -316,7 +314,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
         public static void LogError(object message) { EngineHost.ErrorCount++; Write("Error: " + message); }
         public static void LogException(Exception exception) { EngineHost.ErrorCount++; Write(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace); }
 
@@ -352,7 +349,6 @@ namespace UnityEngine
         }
 
         internal static void Reset() { values = null; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) ? int.Parse(v) : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
         public static float GetFloat(string key, float defaultValue = 0f)

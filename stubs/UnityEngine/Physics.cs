@@ -32,7 +32,7 @@ namespace UnityEngine
         public bool isTrigger;
         public abstract Bounds bounds { get; }
 
-        public Rigidbody attachedRigidbody
+        internal Rigidbody attachedRigidbody
         {
             get
             {
@@ -66,22 +66,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                var scale = this.transform.lossyScale;
-                float r = this.radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
-                return new Bounds(this.transform.TransformPoint(this.center), Vector3.one * (2f * r));
-            }
-        }
-    }
-
     public struct ContactPoint
     {
         public Vector3 point;
@@ -91,12 +75,11 @@ namespace UnityEngine
     {
         public Collider collider;
         public ContactPoint[] contacts;
-        public GameObject gameObject { get { return this.collider.gameObject; } }
     }
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+        private static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         private static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 

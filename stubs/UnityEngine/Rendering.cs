@@ -94,15 +94,11 @@ namespace UnityEngine
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 	}
 
+	// Nothing is drawn: emitted particles are not kept.
 	public class ParticleSystem : Component
 	{
 		public Color startColor = Color.white;
 		public float startSpeed = 5;
-		float startLifetime = 5;
-		float[] particleEnds = new float[0];
-
-		public bool isPlaying { get; private set; }
-		public int particleCount => Array.FindAll(particleEnds, e => e > Time.time).Length;
 
 		public struct EmitParams
 		{
@@ -110,18 +106,10 @@ namespace UnityEngine
 			public Color startColor;
 		}
 
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Emit(int count) { Emit(startLifetime, count); }
-		public void Emit(EmitParams emitParams, int count) { Emit(emitParams.startLifetime > 0 ? emitParams.startLifetime : startLifetime, count); }
-
-		// A new array each time, so an Instantiate copy never shares the particles of its original.
-		void Emit(float lifetime, int count)
-		{
-			var ends = new List<float>(Array.FindAll(particleEnds, e => e > Time.time));
-			for (int i = 0; i < count; i++) ends.Add(Time.time + lifetime);
-			particleEnds = ends.ToArray();
-		}
+		public void Play() { }
+		public void Stop() { }
+		public void Emit(int count) { }
+		public void Emit(EmitParams emitParams, int count) { }
 	}
 
 	public class Animator : Behaviour
@@ -135,8 +123,6 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { Set(name, value); }
 		public void SetBool(string name, bool value) { Set(name, value ? 1 : 0); }
 		public void SetTrigger(string name) { Set(name, 1); }
-		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? v : 0;
-		public bool GetBool(string name) => GetFloat(name) != 0;
 		public void Stop() { speed = 0; }
 	}
 

@@ -16,9 +16,7 @@ namespace UnityEngine
         public Quaternion localRotation { get { return this.localRotationValue; } set { this.localRotationValue = value; } }
         public Vector3 localScale { get { return this.localScaleValue; } set { this.localScaleValue = value; } }
         public Transform parent { get { return this.parentValue; } set { this.SetParent(value, true); } }
-        public Transform root { get { return this.parentValue == null ? this : this.parentValue.root; } }
-        public int childCount { get { return this.children.Count; } }
-        public Transform GetChild(int index) { return this.children[index]; }
+        internal Transform root { get { return this.parentValue == null ? this : this.parentValue.root; } }
         public IEnumerator GetEnumerator() { return new List<Transform>(this.children).GetEnumerator(); }
 
         public Vector3 position
@@ -34,7 +32,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return this.rotation.eulerAngles; } set { this.rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return this.localRotationValue.eulerAngles; } set { this.localRotationValue = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
         {
@@ -43,7 +40,6 @@ namespace UnityEngine
 
         public Vector3 forward { get { return this.rotation * Vector3.forward; } }
         public Vector3 up { get { return this.rotation * Vector3.up; } }
-        public Vector3 right { get { return this.rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 point)
         {
