@@ -75,15 +75,10 @@ namespace StandIns.Lambda
                 Match path = requestLine.Length == 3 && requestLine[0] == "POST" ? Path.Match(requestLine[1]) : Match.Empty;
                 int status = 200;
                 string answer = payload;
-                if (!path.Success)
-                {
-                    status = 404;
-                    answer = "{\"message\":\"Unknown path\"}";
-                }
-                else if (auth == null || !Auth.IsMatch(auth))
+                if (!path.Success || auth == null || !Auth.IsMatch(auth))
                 {
                     status = 403;
-                    answer = "{\"message\":\"Missing or malformed AWS4-HMAC-SHA256 Authorization header\"}";
+                    answer = "{\"message\":\"Not an invocation with an AWS4-HMAC-SHA256 Authorization header\"}";
                 }
                 else if (sha != Convert.ToHexString(SHA256.HashData(body)).ToLowerInvariant())
                 {
@@ -96,7 +91,7 @@ namespace StandIns.Lambda
                 }
 
                 byte[] answerBytes = Encoding.UTF8.GetBytes(answer);
-                byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + (status == 200 ? " OK" : status == 403 ? " Forbidden" : " Not Found")
+                byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + (status == 200 ? " OK" : " Forbidden")
                     + "\r\nContent-Type: application/json\r\nContent-Length: " + answerBytes.Length + "\r\nConnection: close\r\n\r\n");
                 stream.Write(header);
                 stream.Write(answerBytes);

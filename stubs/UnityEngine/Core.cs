@@ -27,7 +27,6 @@ namespace UnityEngine
         public override string ToString() { return this.name + " (" + this.GetType().FullName + ")"; }
 
         public static void Destroy(Object obj, float t = 0f) { EngineHost.ScheduleDestroy(obj, t); }
-        internal Object CloneObject() { var copy = (Object)this.MemberwiseClone(); return copy; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -45,8 +44,7 @@ namespace UnityEngine
         public override string name { get { return this.owner.name; } set { this.owner.name = value; } }
         public T GetComponent<T>() { return this.owner.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return this.owner.GetComponentInChildren<T>(); }
-        public T[] GetComponents<T>() { return this.owner.GetComponents<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return this.owner.GetComponentsInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return this.owner.GetComponentsInChildren<T>(); }
     }
 
     public class Behaviour : Component
@@ -186,22 +184,23 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            var all = this.GetComponentsInChildren<T>(false);
+            var all = this.GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        /// <summary>Components of type T on this object and its active children, depth first.</summary>
+        public T[] GetComponentsInChildren<T>()
         {
             var result = new List<T>();
-            this.Collect(result, includeInactive);
+            this.Collect(result);
             return result.ToArray();
         }
 
-        private void Collect<T>(List<T> result, bool includeInactive)
+        private void Collect<T>(List<T> result)
         {
-            if (!includeInactive && !this.activeValue) return;
+            if (!this.activeValue) return;
             result.AddRange(this.GetComponents<T>());
-            foreach (var child in this.transformValue.children) child.gameObject.Collect(result, includeInactive);
+            foreach (var child in this.transformValue.children) child.gameObject.Collect(result);
         }
 
         public static GameObject Find(string name)
