@@ -18,14 +18,15 @@ public static class LabScene
         var floor = Put("HitPlane", 0, 0, 0, typeof(BoxCollider)).GetComponent<BoxCollider>();
         floor.center = new Vector3(0, -6, 0);
         floor.size = new Vector3(400, 10, 600);
-        Put("HeroSpawnPoint", 0, 4, 40);
-        var standing = Put("HeroStandingPoint", 0, 4, 40).transform;
+        Put("HeroSpawnPoint", 0, 4, 35);
+        var standing = Put("HeroStandingPoint", 0, 4, 35).transform;
         var rest = Put("RestLocation", 0, -1000, 0).transform;
         var anchor = Put("WarningAnchor", 0, 10, -12);
         var left = Way("LeftExit", 7.45f, -12.3f);
         var right = Way("RightExit", -11.69f, -12.3f);
-        left.isEscapePoint = left.nearLeftLandmine = right.isEscapePoint = right.nearRightLandmine = true;
-        var middle = new[] { -30f, -10, 10, 30 }.Select((x, i) => Way("Middle" + i, x, -80, left, right)).ToArray();
+        var humanExit = Way("HumanExit", -2, 0); // humans only, kept away from the landmines at the other two
+        left.isEscapePoint = left.nearLeftLandmine = right.isEscapePoint = right.nearRightLandmine = humanExit.isEscapePoint = humanExit.forHumanOnly = true;
+        var middle = new[] { -30f, -10, 10, 30 }.Select((x, i) => Way("Middle" + i, x, -80, left, right, humanExit)).ToArray();
         var spawns = new[] { -45f, -15, 15, 45 }.Select((x, i) => Way("Spawn" + i, x, -150, middle)).ToArray();
         var route = new[] { (-40, -110), (40, -110), (40, -50), (-40, -50) }.Select((p, i) => Put("CarRoute" + i, p.Item1, 0, p.Item2).transform).ToArray();
         Put("CarExitPoint", 0, 0, -250);

@@ -210,7 +210,7 @@ public class EnemyBehaviour : GameCharacter, IDeadable, IElectrocutable {
 				NpcManager.Instance.NpcEscaped(isHuman, this);
 			});
 			// Reward units report their escape when the jump starts, before it finishes.
-			if (reactorReward || redButtonReward)
+			if (reactorReward || redButtonReward || discoReward)
             {
 				BonusManager.Instance.BonusUnitEscaped();
             }

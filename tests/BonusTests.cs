@@ -73,6 +73,18 @@ public class BonusTests
         Assert.Equal(arrows + 3, Arrows());
     }
 
+    [Fact]
+    public void AfterADiscoCarrierEscapesTheNextBonusCarrierStillComes()
+    {
+        using var game = new Game();
+        game.Run("click PlayButton", "wait 0.5");
+        Object.Instantiate(NpcManager.Instance.skelentonNurseDiscoPrefab).transform.position = GameObject.Find("LeftExit").transform.position;
+        game.Run("wait 1.5");
+        GameManager.Instance.gameClockStartTime -= 20;
+
+        Assert.True(game.WaitFor(() => Living().OfType<EnemyBehaviour>().Any(c => c.redButtonReward), 5));
+    }
+
     private static int Arrows() { return EngineHost.SceneObjects.Count(g => g.activeInHierarchy && g.GetComponent<ArrowBehavior>() != null); }
 
     private static IEnumerable<GameCharacter> Living()

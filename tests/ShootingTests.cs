@@ -96,7 +96,7 @@ public class ShootingTests
     {
         using var game = new Game();
         game.Run("click PlayButton", "wait 0.5");
-        Hit(Monster(0, 4, 40 - distance));
+        Hit(Monster(0, 4, 35 - distance));
         Assert.Equal(longShots, ScoreManager.Instance.longDistanceShotCount);
     }
 

@@ -13,7 +13,7 @@ public class StartTests
         game.Run("click PlayButton", "wait 2");
 
         Assert.Equal("Playing", game.State);
-        Assert.Equal(new Vector3(0, 4, 40), GameManager.Instance.hero.transform.position);
+        Assert.Equal(new Vector3(0, 4, 35), GameManager.Instance.hero.transform.position);
         Assert.Equal("00:01", game.Text("TimeLabel"));
         Assert.Equal("0", game.Text("ScoreLabel"));
         Assert.Equal(1, game.Inventory(ItemId.GamesPlayed));

@@ -13,8 +13,8 @@ public class WeaponTests
         Play(game);
         Assert.Equal("3", game.Text("DynamiteButton/CountLabel"));
         GameManager.Instance.testMode = GameManager.Instance.spawnOnTest = true; // no escapes end the round meanwhile
-        // The dynamite flies 1.5 s at 60 units/s from 5 units before the hero: it blows at z -45.
-        var blast = new Vector3(0, 0, -45);
+        // The dynamite flies 1.5 s at 60 units/s from 5 units before the hero: it blows at z -50.
+        var blast = new Vector3(0, 0, -50);
         GameCharacter monster = null;
         Assert.True(game.WaitFor(() => (monster = Living().FirstOrDefault(c => !c.isHuman
             && (c.transform.position + c.rigidBodyComponent.velocity * 1.5f - blast).magnitude < 10)) != null));
@@ -56,6 +56,24 @@ public class WeaponTests
     }
 
     [Fact]
+    public void AHumanStillWalksOutWhileBothLandminesLie()
+    {
+        using var game = new Game((Game.Field(ItemId.Landmine), 2));
+        Play(game);
+        GameManager.Instance.testMode = true; // no other units come
+        var mines = LandmineSystem.Instance;
+        Assert.True(game.WaitFor(() => mines.LeftLandmineExists && mines.RightLandmineExists, 1));
+        var human = Object.Instantiate(NpcManager.Instance.personPerfab).GetComponent<EnemyBehaviour>();
+        human.nextWaypoint = GameObject.Find("Middle1").GetComponent<WaypointBehavior>();
+        human.transform.position = human.nextWaypoint.transform.position;
+
+        Assert.True(game.WaitFor(() => human == null, 20));
+
+        Assert.Equal("2", game.Text("ScoreLabel"));
+        Assert.True(mines.LeftLandmineExists && mines.RightLandmineExists);
+    }
+
+    [Fact]
     public void FireSkeletonShowsAWarningThenItsExtinguisherKillsTheHero()
     {
         using var game = new Game();
@@ -68,8 +86,19 @@ public class WeaponTests
         var icon = Commands.Find<WarningIconBehaviour>("WarningIcon(Clone)");
         var point = GameManager.Instance.mainCamera.WorldToScreenPoint(icon.followingTarget.transform.position) / MainCanvas.Instance.ScaleFactor;
         Assert.Equal((Vector2)point, icon.GetComponent<RectTransform>().anchoredPosition);
-        Assert.True(game.WaitFor(() => game.State == "GameOver", 10));
+        GameCharacter thrower = null;
+        Assert.True(game.WaitFor(() => (thrower = Living().FirstOrDefault(c => c.transform.Find("FlyingFireExt") == null)) != null, 10));
+        // It stopped on its way to an exit, on the floor rather than in an escape jump, and no escape is counted.
+        Assert.Equal(Vector3.zero, thrower.rigidBodyComponent.velocity);
+        Assert.Equal(0f, thrower.transform.position.y, 2);
+        var escapes = new List<string>();
+        Assert.True(game.WaitFor(() =>
+        {
+            escapes.AddRange(EngineHost.SceneObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UnityEngine.UI.Text>()?.text).Where(t => t != null && t.Contains("Escaped")));
+            return game.State == "GameOver";
+        }, 10));
 
+        Assert.Empty(escapes);
         Assert.True(GameManager.Instance.hero.IsDead);
         Assert.Equal("You were killed by the monsters.", game.Text("Description"));
     }
