@@ -1,7 +1,10 @@
-// Stands in for the AWS Lambda Invoke endpoint: a loopback HTTP server that checks the SigV4
-// Authorization header and the body hash, logs the function and payload and answers the payload.
+// Stands in for the AWS Lambda Invoke endpoint: a loopback HTTP server that knows one key pair (the
+// example key of AWS's documentation), checks the body hash and the SigV4 signature of the
+// Authorization header, logs the function and payload and answers the payload.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -14,7 +17,8 @@ namespace StandIns.Lambda
     public class LambdaStandInServer
     {
         private static readonly Regex Path = new Regex("^/2015-03-31/functions/([^/?]+)/invocations$");
-        private static readonly Regex Auth = new Regex("^AWS4-HMAC-SHA256 Credential=[^/,\\s]+/\\d{8}/[^/,\\s]+/[^/,\\s]+/aws4_request, ?SignedHeaders=[a-z0-9;-]+, ?Signature=[0-9a-f]{64}$");
+        private static readonly Regex Auth = new Regex("^AWS4-HMAC-SHA256 Credential=([^/,\\s]+)/(\\d{8}/[^/,\\s]+/[^/,\\s]+/aws4_request), ?SignedHeaders=([a-z0-9;-]+), ?Signature=([0-9a-f]{64})$");
+        private const string AccessKey = "AKIDEXAMPLE", SecretKey = "wJalrXUtnFEMI/K7MDENG+bPxRfiCYEXAMPLEKEY";
         private TcpListener listener;
 
         public string Url { get; private set; }
@@ -57,33 +61,41 @@ namespace StandIns.Lambda
                 }
                 string[] lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
                 string[] requestLine = lines[0].Split(' ');
-                string auth = null, sha = null;
-                int length = 0;
-                foreach (string line in lines)
+                var headers = new Dictionary<string, string>();
+                foreach (string line in lines.Skip(1))
                 {
                     int colon = line.IndexOf(':');
                     if (colon < 0) continue;
-                    string name = line.Substring(0, colon).Trim().ToLowerInvariant(), value = line.Substring(colon + 1).Trim();
-                    if (name == "authorization") auth = value;
-                    else if (name == "x-amz-content-sha256") sha = value;
-                    else if (name == "content-length") length = int.Parse(value);
+                    headers[line.Substring(0, colon).Trim().ToLowerInvariant()] = line.Substring(colon + 1).Trim();
                 }
-                byte[] body = new byte[length];
+                byte[] body = new byte[int.Parse(headers.GetValueOrDefault("content-length", "0"))];
                 stream.ReadExactly(body);
                 string payload = Encoding.UTF8.GetString(body);
+                string bodyHash = Hex(SHA256.HashData(body));
 
                 Match path = requestLine.Length == 3 && requestLine[0] == "POST" ? Path.Match(requestLine[1]) : Match.Empty;
+                Match auth = Auth.Match(headers.GetValueOrDefault("authorization", ""));
                 int status = 200;
                 string answer = payload;
-                if (!path.Success || auth == null || !Auth.IsMatch(auth))
+                if (!path.Success || !auth.Success)
                 {
                     status = 403;
                     answer = "{\"message\":\"Not an invocation with an AWS4-HMAC-SHA256 Authorization header\"}";
                 }
-                else if (sha != Convert.ToHexString(SHA256.HashData(body)).ToLowerInvariant())
+                else if (auth.Groups[1].Value != AccessKey)
+                {
+                    status = 403;
+                    answer = "{\"message\":\"The access key is not known\"}";
+                }
+                else if (headers.GetValueOrDefault("x-amz-content-sha256") != bodyHash)
                 {
                     status = 403;
                     answer = "{\"message\":\"X-Amz-Content-SHA256 does not match the body\"}";
+                }
+                else if (auth.Groups[4].Value != Signature(requestLine[0], requestLine[1], headers, auth, bodyHash))
+                {
+                    status = 403;
+                    answer = "{\"message\":\"The signature does not match the request\"}";
                 }
                 else
                 {
@@ -96,6 +108,34 @@ namespace StandIns.Lambda
                 stream.Write(header);
                 stream.Write(answerBytes);
             }
+        }
+
+        // Signature Version 4 over the canonical request: method, path with each segment escaped once
+        // more, the empty query, the headers named in SignedHeaders, that list and the body hash. The
+        // key comes from the secret key and the credential's scope (date/region/service/aws4_request).
+        private static string Signature(string method, string path, Dictionary<string, string> headers, Match auth, string bodyHash)
+        {
+            var canonical = new StringBuilder(method + "\n" + string.Join("/", path.Split('/').Select(Uri.EscapeDataString)) + "\n\n");
+            foreach (string name in auth.Groups[3].Value.Split(';'))
+            {
+                if (!headers.TryGetValue(name, out string value)) return null;
+                canonical.Append(name + ":" + Regex.Replace(value, " +", " ") + "\n");
+            }
+            canonical.Append("\n" + auth.Groups[3].Value + "\n" + bodyHash);
+
+            string scope = auth.Groups[2].Value;
+            string toSign = "AWS4-HMAC-SHA256\n" + headers.GetValueOrDefault("x-amz-date") + "\n" + scope + "\n" + Hex(SHA256.HashData(Encoding.UTF8.GetBytes(canonical.ToString())));
+            byte[] key = Encoding.UTF8.GetBytes("AWS4" + SecretKey);
+            foreach (string part in scope.Split('/'))
+            {
+                key = HMACSHA256.HashData(key, Encoding.UTF8.GetBytes(part));
+            }
+            return Hex(HMACSHA256.HashData(key, Encoding.UTF8.GetBytes(toSign)));
+        }
+
+        private static string Hex(byte[] bytes)
+        {
+            return Convert.ToHexString(bytes).ToLowerInvariant();
         }
     }
 }

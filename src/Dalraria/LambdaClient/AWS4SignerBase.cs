@@ -31,7 +31,7 @@ namespace Dalraria.LambdaClient
 
 		public static string ToHexString(byte[] data, bool lowercase)
 		{
-			string hex = Convert.ToHexString(data);
+			string hex = BitConverter.ToString(data).Replace("-", string.Empty);
 			return lowercase ? hex.ToLowerInvariant() : hex;
 		}
 
@@ -54,21 +54,10 @@ namespace Dalraria.LambdaClient
 			return path.Length == 0 ? "/" : string.Join("/", path.Split('/').Select(Uri.EscapeDataString));
 		}
 
-		protected static string CanonicalQuery(string queryParameters)
-		{
-			if (string.IsNullOrEmpty(queryParameters))
-			{
-				return string.Empty;
-			}
-
-			return string.Join("&", queryParameters.Split('&').Select(p => p.Split('=', 2))
-				.Select(p => Uri.EscapeDataString(Uri.UnescapeDataString(p[0])) + "=" + (p.Length > 1 ? Uri.EscapeDataString(Uri.UnescapeDataString(p[1])) : string.Empty))
-				.OrderBy(p => p, StringComparer.Ordinal));
-		}
-
+		// The query goes in as given: the only caller passes none.
 		protected string CanonicalRequest(string queryParameters, IDictionary<string, string> headers, string bodyHash)
 		{
-			return this.HttpMethod + "\n" + CanonicalPath(this.EndpointUri) + "\n" + CanonicalQuery(queryParameters) + "\n"
+			return this.HttpMethod + "\n" + CanonicalPath(this.EndpointUri) + "\n" + queryParameters + "\n"
 				+ CanonicalHeaders(headers) + "\n" + SortedHeaderNames(headers) + "\n" + bodyHash;
 		}
 
@@ -79,7 +68,7 @@ namespace Dalraria.LambdaClient
 
 		protected static byte[] KeyedHash(byte[] key, string text)
 		{
-			return HMACSHA256.HashData(key, Encoding.UTF8.GetBytes(text));
+			return new HMACSHA256(key).ComputeHash(Encoding.UTF8.GetBytes(text));
 		}
 
 		protected byte[] DeriveSigningKey(string secretKey, string dateStamp)

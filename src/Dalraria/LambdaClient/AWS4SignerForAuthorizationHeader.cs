@@ -1,7 +1,7 @@
 /*
  * Signs a request with AWS Signature Version 4 for the Authorization header. ComputeSignature adds
- * Host and X-Amz-Date to the caller's headers (an X-Amz-Date already there is kept), signs all of
- * them and returns the Authorization value; the caller sends the headers as they are then.
+ * Host (the endpoint's host name) and X-Amz-Date (now) to the caller's headers, signs all of them
+ * and returns the Authorization value; the caller sends the headers as they are then.
  */
 using System;
 using System.Collections.Generic;
@@ -13,17 +13,9 @@ namespace Dalraria.LambdaClient
 	{
 		public string ComputeSignature(IDictionary<string, string> headers, string queryParameters, string bodyHash, string awsAccessKey, string awsSecretKey)
 		{
-			string dateTimeStamp;
-			if (!headers.TryGetValue("X-Amz-Date", out dateTimeStamp))
-			{
-				dateTimeStamp = DateTime.UtcNow.ToString(ISO8601BasicFormat, CultureInfo.InvariantCulture);
-				headers.Add("X-Amz-Date", dateTimeStamp);
-			}
-
-			if (!headers.ContainsKey("Host"))
-			{
-				headers.Add("Host", this.EndpointUri.IsDefaultPort ? this.EndpointUri.Host : this.EndpointUri.Host + ":" + this.EndpointUri.Port);
-			}
+			string dateTimeStamp = DateTime.UtcNow.ToString(ISO8601BasicFormat, CultureInfo.InvariantCulture);
+			headers.Add("X-Amz-Date", dateTimeStamp);
+			headers.Add("Host", this.EndpointUri.Host);
 
 			string dateStamp = dateTimeStamp.Substring(0, DateStringFormat.Length);
 			string scope = dateStamp + "/" + this.Region + "/" + this.Service + "/" + Terminator;

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using UnityEngine;
@@ -27,10 +26,7 @@ namespace Dalraria.LambdaClient
 			}
 
 			var request = new HttpRequestMessage(new HttpMethod(httpMethod), target);
-			if (requestBody != null)
-			{
-				request.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(requestBody));
-			}
+			request.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(requestBody));
 
 			foreach (var header in headers)
 			{
@@ -38,15 +34,15 @@ namespace Dalraria.LambdaClient
 				{
 					request.Headers.Host = header.Value;
 				}
-				else if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value) && request.Content != null)
+				else if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
 				{
 					request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
 				}
 			}
 
-			using (HttpResponseMessage response = client.Send(request))
+			using (HttpResponseMessage response = client.SendAsync(request).Result)
 			{
-				string answer = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
+				string answer = response.Content.ReadAsStringAsync().Result;
 				Debug.Log("HTTP " + (int)response.StatusCode + " " + response.StatusCode + ": " + answer);
 				return answer;
 			}
