@@ -44,7 +44,6 @@ namespace Facebook.Unity
 
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            if (!IsInitialized) { callback(new Result("FB is not initialized")); return; }
             hideUnity?.Invoke(false);
             AccessToken.CurrentAccessToken = new AccessToken { Permissions = permissions.ToArray() };
             Debug.Log("FB: logged in with " + string.Join(", ", permissions));
@@ -54,7 +53,6 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
         {
-            if (query != "me/photos") { callback(new Result("Unsupported graph request: " + query)); return; }
             if (!IsLoggedIn || !AccessToken.CurrentAccessToken.Permissions.Contains("publish_actions"))
             {
                 callback(new Result("Posting photos needs the publish_actions permission"));

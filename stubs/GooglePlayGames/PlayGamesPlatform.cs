@@ -1,4 +1,4 @@
-// Stands in for Google Play Games (GooglePlayGames, GooglePlayGames.BasicApi): a local sign-in, best scores and achievement progress kept in memory.
+// Stands in for Google Play Games (GooglePlayGames, GooglePlayGames.BasicApi): a local sign-in, best scores kept in memory, achievement progress logged.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -37,7 +37,6 @@ namespace GooglePlayGames
 
         private static PlayGamesPlatform instance;
         private readonly Dictionary<string, long> scores = new Dictionary<string, long>();
-        private readonly Dictionary<string, double> progress = new Dictionary<string, double>();
 
         public static bool DebugLogEnabled { get; set; }
 
@@ -58,7 +57,6 @@ namespace GooglePlayGames
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             bool ok = this.localUser.authenticated;
-            if (ok) this.progress[achievementID] = progress;
             if (DebugLogEnabled) Debug.Log("PlayGames: progress " + progress + " of " + achievementID + (ok ? "" : " refused: not signed in"));
             callback(ok);
         }

@@ -8,7 +8,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable }
     public enum InitializationFailureReason { NoProductsAvailable }
-    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
+    public enum PurchaseFailureReason { PaymentDeclined }
     public enum PurchaseProcessingResult { Complete }
 
     public interface IExtensionProvider { }
@@ -48,12 +48,7 @@ namespace UnityEngine.Purchasing
         public Product WithID(string id) => this.all.FirstOrDefault(p => p.id == id);
     }
 
-    public class PurchaseEventArgs
-    {
-        internal PurchaseEventArgs(Product product) => this.purchasedProduct = product;
-
-        public Product purchasedProduct { get; }
-    }
+    public class PurchaseEventArgs { }
 
     public class IDs : IEnumerable<KeyValuePair<string, string>>
     {
@@ -108,8 +103,7 @@ namespace UnityEngine.Purchasing
                 }
                 store.products.all.Add(product);
             }
-            if (store.products.all.Any(p => p.availableToPurchase)) listener.OnInitialized(store, store);
-            else listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+            listener.OnInitialized(store, store);
         }
     }
 
@@ -132,8 +126,7 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(Product product)
         {
-            if (!product.availableToPurchase) this.listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-            else if (!Pays)
+            if (!Pays)
             {
                 Debug.Log("Store: payment declined for " + product.id);
                 this.listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
@@ -141,7 +134,7 @@ namespace UnityEngine.Purchasing
             else
             {
                 Debug.Log("Store: paid for " + product.id);
-                this.listener.ProcessPurchase(new PurchaseEventArgs(product));
+                this.listener.ProcessPurchase(new PurchaseEventArgs());
             }
         }
     }

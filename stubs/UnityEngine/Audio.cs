@@ -18,20 +18,17 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
-		public bool loop;
-		bool looping;
 		float playingUntil;
 
-		public bool isPlaying => looping || Time.unscaledTime < playingUntil;
+		public bool isPlaying => Time.unscaledTime < playingUntil;
 
 		public void Play()
 		{
 			if (clip == null) return;
-			if (loop) looping = true;
-			else playingUntil = Math.Max(playingUntil, Time.unscaledTime + clip.length);
+			playingUntil = Math.Max(playingUntil, Time.unscaledTime + clip.length);
 		}
 
-		public void Stop() { looping = false; playingUntil = 0; }
+		public void Stop() { playingUntil = 0; }
 
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1)
 		{

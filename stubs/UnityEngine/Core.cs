@@ -26,7 +26,7 @@ namespace UnityEngine
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return this.name + " (" + this.GetType().FullName + ")"; }
 
-        public static void Destroy(Object obj, float t = 0f) { EngineHost.ScheduleDestroy(obj, t); }
+        public static void Destroy(Object obj) { EngineHost.ScheduleDestroy(obj); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)

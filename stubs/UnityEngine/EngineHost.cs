@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         private static float fixedAccumulator;
 
@@ -82,10 +82,10 @@ namespace UnityEngine
             SendStarts();
             Broadcast("Update");
             ResumeCoroutines(false);
-            Broadcast("LateUpdate");
             ResumeCoroutines(true);
-            var due = pendingDestroys.Where(p => p.Value <= Time.time).ToList();
-            foreach (var p in due) { pendingDestroys.Remove(p); DestroyNow(p.Key); }
+            var due = pendingDestroys.ToList();
+            pendingDestroys.Clear();
+            foreach (var obj in due) DestroyNow(obj);
             Input.tapped = false;
         }
 
@@ -208,10 +208,10 @@ namespace UnityEngine
             if (component is MonoBehaviour && component.gameObject.InScene) Activate(component.gameObject);
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
             if (obj is null) return;
-            pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            pendingDestroys.Add(obj);
         }
 
         private static void DestroyNow(Object obj)

@@ -67,16 +67,12 @@ namespace UnityEngine
 		internal Renderer owner;
 		public Shader shader;
 		public Color color = Color.white;
-		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; colors = new Dictionary<string, Color>(source.colors); name = source.name; }
+		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
 
-		public void SetColor(string property, Color c)
-		{
-			if (property == "_Color") color = c;
-			else colors[property] = c;
-		}
+		// The game only sets "_EmissionColor", which nothing reads back.
+		public void SetColor(string property, Color c) { }
 	}
 
 	public class Sprite : Object { }
@@ -89,9 +85,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		Vector3[] positions = new Vector3[2];
-		public void SetVertexCount(int count) { positions = new Vector3[count]; }
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	// Nothing is drawn: emitted particles are not kept.
@@ -107,7 +102,6 @@ namespace UnityEngine
 		}
 
 		public void Play() { }
-		public void Stop() { }
 		public void Emit(int count) { }
 		public void Emit(EmitParams emitParams, int count) { }
 	}
@@ -115,14 +109,11 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public float speed = 1;
-		Dictionary<string, float> parameters = new Dictionary<string, float>();
 
-		// Copied on write, so an Instantiate copy never shares the parameters of its original.
-		void Set(string name, float value) { parameters = new Dictionary<string, float>(parameters) { [name] = value }; }
-
-		public void SetFloat(string name, float value) { Set(name, value); }
-		public void SetBool(string name, bool value) { Set(name, value ? 1 : 0); }
-		public void SetTrigger(string name) { Set(name, 1); }
+		// Nothing is animated, so the parameters are not kept.
+		public void SetFloat(string name, float value) { }
+		public void SetBool(string name, bool value) { }
+		public void SetTrigger(string name) { }
 		public void Stop() { speed = 0; }
 	}
 

@@ -1,5 +1,4 @@
 // Stands in for UnityEngine.Texture2D: an RGB pixel buffer that reads the blank (black) screen and encodes a real PNG.
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -18,19 +17,10 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             this.pixels = new byte[width * height * 3];
-            Array.Fill(this.pixels, (byte)255);
         }
 
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            for (int y = 0; y < (int)source.height; y++)
-                for (int x = 0; x < (int)source.width; x++)
-                {
-                    int tx = destX + x, ty = destY + y;
-                    if (tx >= 0 && ty >= 0 && tx < this.width && ty < this.height)
-                        Array.Clear(this.pixels, (ty * this.width + tx) * 3, 3);
-                }
-        }
+        // The screen is blank (black), as the pixels already are.
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Apply() { }
 

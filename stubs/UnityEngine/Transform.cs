@@ -31,8 +31,6 @@ namespace UnityEngine
             set { this.localRotationValue = this.parentValue == null ? value : Quaternion.Inverse(this.parentValue.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return this.rotation.eulerAngles; } set { this.rotation = Quaternion.Euler(value); } }
-
         public Vector3 lossyScale
         {
             get { return this.parentValue == null ? this.localScaleValue : Vector3.Scale(this.parentValue.lossyScale, this.localScaleValue); }
