@@ -4,35 +4,27 @@
  */
 using UnityEngine;
 
-public class ComboScoreDisplayBehaviourManager : ReusablePrefabManager
-{
-    private static ComboScoreDisplayBehaviourManager _instance;
+public class ComboScoreDisplayBehaviourManager : ReusablePrefabManager {
+	private static ComboScoreDisplayBehaviourManager _instance;
 
-    public static ComboScoreDisplayBehaviourManager Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = GameObject.Find("ComboScoreDisplayBehaviourManager").GetComponent<ComboScoreDisplayBehaviourManager>();
-            }
+	public static ComboScoreDisplayBehaviourManager Instance {
+		get {
+			if (_instance == null) {
+				_instance = GameObject.Find("ComboScoreDisplayBehaviourManager").GetComponent<ComboScoreDisplayBehaviourManager>();
+			}
+			return _instance;
+		}
+	}
 
-            return _instance;
-        }
-    }
+	public ComboScoreDisplayBehaviour Get() {
+		return WakeUpOrCreateInstance().GetComponent<ComboScoreDisplayBehaviour>();
+	}
 
-    public ComboScoreDisplayBehaviour Get()
-    {
-        return this.WakeUpOrCreateInstance().GetComponent<ComboScoreDisplayBehaviour>();
-    }
+	public void Release(GameObject instance) {
+		ReleaseOrDestroyInstance(instance);
+	}
 
-    public void Release(GameObject instance)
-    {
-        this.ReleaseOrDestroyInstance(instance);
-    }
-
-    protected override string GetNamePrefix()
-    {
-        return "ComboScoreDisplay";
-    }
+	protected override string GetNamePrefix() {
+		return "ComboScoreDisplay";
+	}
 }

@@ -250,9 +250,8 @@ public class ScorePadController : BaseBehaviour
 	/// <summary>
 	/// Swaps the score content for a message: hides labels and buttons, records which record
 	/// markers were visible and saves the current title unless a message already shows, then
-	/// writes the new title and text. With
-	/// withOkButton false the message cannot be dismissed until a later DisplayMessage shows the
-	/// button.
+	/// writes the new title and text. With withOkButton false the message cannot be dismissed
+	/// until a later DisplayMessage shows the button.
 	/// </summary>
 	private void DisplayMessage(string title, string message, bool withOkButton = true)
 	{
@@ -270,10 +269,10 @@ public class ScorePadController : BaseBehaviour
 		// These states must be read before the SetActive(false) calls below, or ClearMessage would
 		// restore every marker as hidden; a message already showing keeps what it saved.
 		if (!transform.Find("MessageLabel").gameObject.activeSelf) {
-		newHighScoreStickerActive = transform.Find("NewHighScoreSticker").gameObject.activeSelf;
-		newBestTimeActive = transform.Find ("NewBestTimeTicker").gameObject.activeSelf;
-		yourBestLabelActive = transform.Find ("YourBestLabel").gameObject.activeSelf;
-		dialogTitleBeforeShowingMessage = transform.Find("TitleLabel").GetComponent<Text>().text;
+			newHighScoreStickerActive = transform.Find("NewHighScoreSticker").gameObject.activeSelf;
+			newBestTimeActive = transform.Find ("NewBestTimeTicker").gameObject.activeSelf;
+			yourBestLabelActive = transform.Find ("YourBestLabel").gameObject.activeSelf;
+			dialogTitleBeforeShowingMessage = transform.Find("TitleLabel").GetComponent<Text>().text;
 		}
 		
 		transform.Find("NewHighScoreSticker").gameObject.SetActive(false);

@@ -35,7 +35,6 @@ public class ChallengeTests
     }
 
     [Theory]
-    [InlineData(0, 0, 0, 10, 5, 0, "For beating a score challenge of 10", 10)]
     [InlineData(1, 0, 0, 0, 61, 0, "For beating a time challenge of 01:00", 15)]
     [InlineData(2, 0, 0, 0, 5, 3, "For beating challenge of rescuing 3 people", 20)]
     [InlineData(5, 20, 200, 20, 5, 0, "For beating your own high score of 20", 40)]

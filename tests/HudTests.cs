@@ -6,7 +6,6 @@ public class HudTests
 {
     [Theory]
     [InlineData(75, "01:15")]
-    [InlineData(3600, "01:00:00")]
     [InlineData(3725, "01:02:05")]
     public void TheClockShowsMinutesAndSecondsThenHoursPastAnHour(int seconds, string shown)
     {

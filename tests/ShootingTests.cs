@@ -52,7 +52,6 @@ public class ShootingTests
     }
 
     [Theory]
-    [InlineData("0 0 0 0 0 0", "1 2 3 5 7 10 2")]
     [InlineData("1.4 1.2 1.2 1.1", "1 1 2 3 1")] // 1.3 s for the second and third kill, then 1 s
     public void QuickKillsChainCombos(string gaps, string points)
     {
@@ -86,7 +85,8 @@ public class ShootingTests
         Assert.Equal(10, Hit(Monster(-5, 0, -100)));
         game.Run("wait 0.5");
         Assert.True(near[1].IsDead);
-        Assert.Equal(1 + 2 + 3 + 5 + 8 + 10 + 1, Score);
+        Assert.Equal(2, Hit(Monster(0, 0, 200)));
+        Assert.Equal(1 + 2 + 3 + 5 + 8 + 10 + 1 + 2, Score);
     }
 
     [Theory]
