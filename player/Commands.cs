@@ -41,6 +41,7 @@ public static class Commands
 
     private static void Show()
     {
+        Console.WriteLine("time scale " + Time.timeScale);
         foreach (var g in EngineHost.SceneObjects.Where(g => g.activeInHierarchy && g.transform.lossyScale.x != 0))
         {
             var text = g.GetComponent<Text>();

@@ -50,7 +50,7 @@ public static class LabScene
         Make(null, "CentralAudioSource", typeof(CentralAudioSource), typeof(AudioSource));
         var spark = Add<SparkParticles>(null, "SparkParticles", typeof(ParticleSystem), typeof(AudioSource));
 
-        var canvas = Make(null, "Canvas", typeof(RectTransform), typeof(MainCanvas), typeof(Canvas), typeof(CanvasScaler), typeof(AudioSource), typeof(CanvasAutoScaleFactor)).transform;
+        var canvas = MakeCanvas();
         var canvasAudio = canvas.GetComponent<AudioSource>();
         Make(canvas, "MusicPlayer", typeof(AudioSource));
         var alert = Make(canvas, "AlertBox", typeof(AlertBox)).transform;
@@ -258,6 +258,20 @@ public static class LabScene
         settingsButton.GetComponent<Button>().onClick.AddListener(settingsButton.Click);
         redButton.GetComponent<Button>().onClick.AddListener(redButton.Click);
         EngineHost.StartScene();
+    }
+
+    /// <summary>The canvas test scene: the main scene's canvas with its Content layer, and the manager that stops scaled time.</summary>
+    public static void BuildCanvasTest()
+    {
+        EngineHost.BeginScene();
+        Make(MakeCanvas(), "Content");
+        Make(null, "CanvasTestSceneManager", typeof(CanvasTestSceneManager));
+        EngineHost.StartScene();
+    }
+
+    private static Transform MakeCanvas()
+    {
+        return Make(null, "Canvas", typeof(RectTransform), typeof(MainCanvas), typeof(Canvas), typeof(CanvasScaler), typeof(AudioSource), typeof(CanvasAutoScaleFactor)).transform;
     }
 
     private static GameObject Make(Transform parent, string path, params Type[] types)

@@ -17,4 +17,21 @@ public class CanvasScaleTests
         Assert.Equal(factor, MainCanvas.Instance.GetComponent<CanvasScaler>().scaleFactor, 4);
         Assert.Equal(factor, MainCanvas.Instance.ScaleFactor, 4);
     }
+
+    [Fact]
+    public void TheCanvasTestSceneStopsScaledTimeWhileTheCanvasStillSlides()
+    {
+        using var game = new Game();
+        LabScene.BuildCanvasTest();
+        Commands.Frames(1);
+        Assert.Equal(0f, Time.timeScale);
+
+        var layer = MainCanvas.Instance.CreateContentLayer("Test");
+        MainCanvas.Instance.RemoveTopContentLayer();
+        Commands.Frames(15);
+        Assert.True(layer.anchoredPosition.y > 0);
+        Commands.Frames(16);
+
+        Assert.False(layer);
+    }
 }
