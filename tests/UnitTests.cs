@@ -54,6 +54,7 @@ public class UnitTests
     public void KilledHumansCostFiveMoreEachTimeAndNothingDuringTheFrenzy()
     {
         using var game = new Game();
+        GameManager.Instance.testMode = true; // no units come to end the round before the frenzy does
         game.Run("click PlayButton", "wait 0.5");
         var npc = NpcManager.Instance;
         var earned = new List<int>();

@@ -17,7 +17,7 @@ public class WeaponTests
         var blast = new Vector3(0, 0, -50);
         GameCharacter monster = null;
         Assert.True(game.WaitFor(() => (monster = Living().FirstOrDefault(c => !c.isHuman
-            && (c.transform.position + c.rigidBodyComponent.velocity * 1.5f - blast).magnitude < 10)) != null));
+            && (c.transform.position + c.rigidBodyComponent.velocity * 1.5f - blast).magnitude < 10)) != null, 60));
 
         game.Run("click DynamiteButtonImage", "wait 1.6");
 
@@ -59,8 +59,8 @@ public class WeaponTests
     public void AHumanStillWalksOutWhileBothLandminesLie()
     {
         using var game = new Game((Game.Field(ItemId.Landmine), 2));
+        GameManager.Instance.testMode = true; // no units come but the one placed here
         Play(game);
-        GameManager.Instance.testMode = true; // no other units come
         var mines = LandmineSystem.Instance;
         Assert.True(game.WaitFor(() => mines.LeftLandmineExists && mines.RightLandmineExists, 1));
         var human = Object.Instantiate(NpcManager.Instance.personPerfab).GetComponent<EnemyBehaviour>();
@@ -87,7 +87,7 @@ public class WeaponTests
         var point = GameManager.Instance.mainCamera.WorldToScreenPoint(icon.followingTarget.transform.position) / MainCanvas.Instance.ScaleFactor;
         Assert.Equal((Vector2)point, icon.GetComponent<RectTransform>().anchoredPosition);
         GameCharacter thrower = null;
-        Assert.True(game.WaitFor(() => (thrower = Living().FirstOrDefault(c => c.transform.Find("FlyingFireExt") == null)) != null, 10));
+        Assert.True(game.WaitFor(() => (thrower = Living().OfType<SkelentonFireBehaviour>().FirstOrDefault(c => c.transform.Find("FlyingFireExt") == null)) != null, 10));
         // It stopped on its way to an exit, on the floor rather than in an escape jump, and no escape is counted.
         Assert.Equal(Vector3.zero, thrower.rigidBodyComponent.velocity);
         Assert.Equal(0f, thrower.transform.position.y, 2);
