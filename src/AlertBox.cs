@@ -3,9 +3,9 @@
  * single-button alert, and a wait message with no buttons. Each public entry point fills in the
  * title, message and button labels, switches child buttons on or off, stores its callbacks in two
  * shared fields and then calls Show. Show binds the button handlers and scales the background in.
- * A click plays a sound, calls Hide, runs the stored callback and then clears both fields. Hide
- * unbinds the handlers and scales out before deactivating, and a callback that opens another
- * dialog cancels that fade.
+ * A click plays a sound, calls Hide, clears both fields and then runs the callback it took from
+ * them, so a callback can open a dialog with callbacks of its own. Hide unbinds the handlers and
+ * scales out before deactivating, and a callback that opens another dialog cancels that fade.
  */
 using System;
 using System.Collections;
@@ -113,11 +113,12 @@ public class AlertBox : MonoBehaviour {
 		// Hide runs before the callback, so the callback can open a new dialog, and that dialog's
 		// Show stops the fade started here.
 		Hide ();
-		if (currentOkCallback != null) {
-			currentOkCallback (GetDontAskNextTimeToggleValue ());
-		}
+		Action<bool> okCallback = currentOkCallback;
 		currentOkCallback = null;
 		currentCancelCallback = null;
+		if (okCallback != null) {
+			okCallback (GetDontAskNextTimeToggleValue ());
+		}
 	}
 
 	/// <summary>
@@ -126,21 +127,23 @@ public class AlertBox : MonoBehaviour {
 	private void NoButton_Click () {
 		MainCanvas.Instance.PlayClickSound ();
 		Hide ();
-		if (currentCancelCallback != null) {
-			currentCancelCallback ();
-		}
+		Action cancelCallback = currentCancelCallback;
 		currentOkCallback = null;
 		currentCancelCallback = null;
+		if (cancelCallback != null) {
+			cancelCallback ();
+		}
 	}
 	
 	private void YesButton_Click () {
 		MainCanvas.Instance.PlayClickSound ();
 		Hide ();
-		if (currentOkCallback != null) {
-			currentOkCallback (GetDontAskNextTimeToggleValue ());
-		}
+		Action<bool> okCallback = currentOkCallback;
 		currentOkCallback = null;
 		currentCancelCallback = null;
+		if (okCallback != null) {
+			okCallback (GetDontAskNextTimeToggleValue ());
+		}
 	}
 
 	/// <summary>
@@ -236,6 +239,8 @@ public class AlertBox : MonoBehaviour {
 
 			yield return null;
 		}
+		bg.localScale = Vector3.one;
+		blocker.color = blockerVisibleColor;
 
 		if (callback != null) callback ();
 	}
@@ -272,8 +277,8 @@ public class AlertBox : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shared by the entry points and the click handlers: set when a dialog opens and cleared after
-	/// any button click.
+	/// Shared by the entry points and the click handlers: set when a dialog opens and cleared by
+	/// any button click before its callback runs.
 	/// </summary>
 	private Action<bool> currentOkCallback;
 	private Action currentCancelCallback;

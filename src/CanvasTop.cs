@@ -232,7 +232,9 @@ public class CanvasTop : BaseBehaviour
         // The listener is attached only after both grow animations, so the button can't dismiss
         // the pointer while it is still appearing, though a shop cart close can.
         button.GetComponent<Button>().onClick.AddListener(() => {
-            this.currentPointingHelpCallback();
+            if (this.currentPointingHelpCallback != null) {
+                this.currentPointingHelpCallback();
+            }
         });
 
         yield return null;
@@ -244,6 +246,8 @@ public class CanvasTop : BaseBehaviour
         // either one alone hides the bar.
         this.gameObject.SetActive(GameManager.Instance.StateMachine.CurrentState.GetName() != "Playing" && !this.isSettingsMenuShow);
     }
+
+    private Coroutine updateCoroutine;
 
     private void UpdateView(bool animated = true)
     {
@@ -259,10 +263,11 @@ public class CanvasTop : BaseBehaviour
             // The count starts from the number currently shown; if the text doesn't parse, the new
             // balance is written directly instead.
             if (Int32.TryParse(this.coinText.text, out fromValue)) {
-                // StopAllCoroutines halts every coroutine on this component, which covers a
-                // previous count and also any pointing-help animation in progress.
-                StopAllCoroutines();
-                this.StartCoroutine(this.UpdateCoroutine(fromValue, InventorySystem.Instance.ReadValue(ItemId.Coin)));
+                // Only a previous count is stopped; a pointing-help animation in progress runs on.
+                if (this.updateCoroutine != null) {
+                    StopCoroutine(this.updateCoroutine);
+                }
+                this.updateCoroutine = this.StartCoroutine(this.UpdateCoroutine(fromValue, InventorySystem.Instance.ReadValue(ItemId.Coin)));
             } else {
                 this.UpdateView(false);
             }
@@ -287,7 +292,7 @@ public class CanvasTop : BaseBehaviour
 
         this.coinText.GetComponent<RectTransform>().localScale = new UnityEngine.Vector3(2.0f, 2.0f, 1.0f);
         var endTime = startTime + duration;
-        while (Time.unscaledTime <= endTime) {
+        while (Time.unscaledTime < endTime) {
             // The counting clip restarts whenever the source falls silent, so it loops for the
             // whole count; the Stop afterwards cuts it off before the cash sound.
             if (!this.audioSourceComponent.isPlaying) {

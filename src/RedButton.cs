@@ -155,9 +155,10 @@ public partial class RedButton : MonoBehaviour
     float lastBlink = -100;
     void Update()
     {
-        // Enabled at t=10, the cursor appears once t passes 15 and the hide starts once t reaches
-        // 25.
+        // Enabled at t=10, the cursor appears once t passes 15 and the hide, which turns it off,
+        // starts once t reaches 25.
         if (enabledAt != 0f
+            && !isHiding
             && Time.time - enabledAt > 5f)
         {
             transform.Find("HandCursor").gameObject.SetActive(true);

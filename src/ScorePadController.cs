@@ -292,6 +292,7 @@ public class ScorePadController : BaseBehaviour
 	private void ClearMessage()
 	{
 		this.durationValueLabel.SetActive(true);
+		this.shareButton.gameObject.SetActive(true);
 		this.replayButton.gameObject.SetActive(true);
 		this.durationLabel.SetActive(true);
 		this.scoreValueLabel.SetActive(true);
@@ -320,6 +321,7 @@ public class ScorePadController : BaseBehaviour
 		tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
 		byte[] screenshot = tex.EncodeToPNG();
+		Destroy(tex);
 		
 		// SharePhoto takes three callbacks: the first shows a wait message with no OK button, the
 		// second reports success, the third shows the error text.
@@ -527,12 +529,12 @@ public class ScorePadController : BaseBehaviour
 		}
 		
 		// Shows the earlier records only when both exist; the time layout follows the same
-		// one-hour rule as the duration label, keyed on this round's totalTime.
+		// one-hour rule as the duration label, keyed on the best time itself.
 		if (lastHighTime > 0 && lastHighScore > 0) {
 			TimeSpan lastHighTimeTimeSpan = TimeSpan.FromSeconds(lastHighTime);
 			string lastHighTimeFormatted = string.Empty;
 
-			if (totalTime < 3600) {
+			if (lastHighTime < 3600) {
 				lastHighTimeFormatted = string.Format("{0:00}:{1:00}", lastHighTimeTimeSpan.Minutes, lastHighTimeTimeSpan.Seconds);
 			} else {
 				lastHighTimeFormatted = string.Format("{0:00}:{1:00}:{2:00}", lastHighTimeTimeSpan.Hours, lastHighTimeTimeSpan.Minutes, lastHighTimeTimeSpan.Seconds);

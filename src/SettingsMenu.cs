@@ -20,11 +20,11 @@ public class SettingsMenu : MonoBehaviour
 		musicVolumeSlider = transform.Find("MusicVolumeSlider").GetComponent<Slider>();
 		soundVolumeSlider = transform.Find("SoundVolumeSlider").GetComponent<Slider>();
 		deviceVibrationToggle = transform.Find("DeviceVibrationToggle").GetComponent<Toggle>();
-		deviceVibrationToggle.onValueChanged.AddListener(ToggleButton_ValueChanged);
 
 		musicVolumeSlider.value = DataStorageSystem.Instance.MusicVolumeMultiplier;
 		soundVolumeSlider.value = DataStorageSystem.Instance.VolumeMultiplier;
 		deviceVibrationToggle.isOn = DataStorageSystem.Instance.IsDeviceVibrationEnabled;
+		deviceVibrationToggle.onValueChanged.AddListener(ToggleButton_ValueChanged);
 
 		// y = 10000 moves both buttons far off-screen; SaveButton_Click puts them back at y = 15.8
 		// with the same x.

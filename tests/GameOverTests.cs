@@ -42,6 +42,21 @@ public class GameOverTests
         Assert.Equal(2, game.Inventory(ItemId.GamesPlayed));
     }
 
+    [Fact]
+    public void CoinsArrivingWhileThePointingHelpComesOrGoesLeaveItWorking()
+    {
+        using var game = new Game();
+        EndRound(game, 28);
+        game.Run("click ContinueButton", "wait 1", "click ContinueButton");
+        Assert.True(game.WaitFor(() => game.Shows("PointingHelp/Button"), 2));
+        InventorySystem.Instance.Add(ItemId.Coin, 10);
+        game.Run("wait 1", "click PointingHelp/Button", "wait 0.1");
+        InventorySystem.Instance.Add(ItemId.Coin, 10);
+        game.Run("wait 1");
+        Assert.False(game.Shows("PointingHelp/Button"));
+        Assert.Equal(1, game.Inventory(ItemId.HelpedUsedFreeCoin));
+    }
+
     [Theory]
     [InlineData(27, 1, 2)] // the pointing help was given before
     [InlineData(9, 0, 0)] // no coins: no free-coins panel

@@ -32,6 +32,19 @@ public class ShopTests
         Assert.Null(game.Text(Alert + "TitleLabel"));
     }
 
+    [Fact]
+    public void ADialogOpenedByAnotherDialogsButtonKeepsItsOwnCallbacks()
+    {
+        using var game = new Game();
+        bool closed = false;
+        AlertBox.Instance.PromptYesNo("Leave?", "Sure?", yes => { }, "Yes", () =>
+            AlertBox.Instance.PromptYesNo("Restart?", "Sure?", yes => AlertBox.Instance.Alert("Done", "Restarted", "Ok", ok => closed = true)));
+        game.Run("wait 0.5", "click NoButton", "wait 0.5", "click YesButton", "wait 0.5");
+        Assert.Equal("Done", game.Text(Alert + "TitleLabel"));
+        game.Run("click Background/CloseButton", "wait 0.5");
+        Assert.True(closed);
+    }
+
     [Theory]
     [InlineData(39, null)]
     [InlineData(40, "1")]

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 }
 
-    public class Texture2D
+    public class Texture2D : Object
     {
         private readonly int width, height;
         private readonly byte[] pixels;
