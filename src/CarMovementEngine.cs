@@ -116,6 +116,10 @@ public class CarMovementEngine : MonoBehaviour {
         // left untouched.
         this.carLightUpMaterial = new Material(this.carLightDefaultMaterial);
         this.carLightUpMaterial.color = Color.yellow;
+        // The first Update measures travel and turn from where the car starts, not from the
+        // origin and a heading of 0.
+        this.lastFramePosition = this.transform.position;
+        this.lastYRotation = this.transform.localRotation.eulerAngles.y;
     }
 
     private Vector3 lastFramePosition;
@@ -160,13 +164,13 @@ public class CarMovementEngine : MonoBehaviour {
             this.accumulatedRotation = 0;
         }
 
-        // The yaw change since the previous frame, taken from Euler y, is added to the sum that
-        // the steering step reads.
-        var yRotation = this.transform.localRotation.eulerAngles.y - this.lastYRotation;
+        // The yaw change since the previous frame, taken from Euler y and folded into -180..180,
+        // is added to the sum that the steering step reads.
+        var yRotation = Mathf.DeltaAngle(this.lastYRotation, this.transform.localRotation.eulerAngles.y);
         this.lastYRotation = this.transform.localRotation.eulerAngles.y;
         this.accumulatedRotation += yRotation;
 
-        var localVel = transform.InverseTransformPoint(this.rigidBodyComponent.velocity);
+        var localVel = transform.InverseTransformDirection(this.rigidBodyComponent.velocity);
         var acc = (localVel - this.lastLocalVel) / Time.deltaTime;
         this.lastLocalVel = localVel;
         // A local forward deceleration beyond 50 units per second squared plays the brake clip at

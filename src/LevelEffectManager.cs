@@ -349,6 +349,7 @@ public class LevelEffectManager : MonoBehaviour
         if (currentDiscoCoroutine != null)
         {
             StopCoroutine(currentDiscoCoroutine);
+            currentDiscoCoroutine = null;
         }
 
         // Sets the default back to white through SetLevelColor, which lets flashes play again.

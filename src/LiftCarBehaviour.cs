@@ -139,7 +139,7 @@ public class LiftCarBehaviour : GameCharacter
 		// Needs at least two entries in allTargets; the car is launched at 100 units per second
 		// toward index 1.
 		var direction = (carEngineComponent.allTargets[1].transform.position - transform.position).normalized;
-		transform.rotation.SetLookRotation(direction, Vector3.up);
+		transform.rotation = Quaternion.LookRotation(direction, Vector3.up);
 		rigidBodyComponent.velocity = direction * 100f;
 		
 		GameManager.Instance.PlaySpecialMusic (0);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -83,6 +84,53 @@ public class BonusTests
         GameManager.Instance.gameClockStartTime -= 20;
 
         Assert.True(game.WaitFor(() => Living().OfType<EnemyBehaviour>().Any(c => c.redButtonReward), 5));
+    }
+
+    [Fact]
+    public void TheLiftCarSetsOffFacingItsFirstTargetAndBrakesOnlyWhileSlowingFromItsLaunch()
+    {
+        using var game = new Game();
+        var car = LiftCar(game);
+        var npc = NpcManager.Instance;
+        var way = (npc.carRoutePoints[1].position - npc.spawnPoints[1].transform.position).normalized;
+        Assert.True(Vector3.Dot(car.transform.forward, way) > 0.99f);
+
+        var lastBrake = typeof(CarMovementEngine).GetField("lastCarBreakPlay", BindingFlags.NonPublic | BindingFlags.Instance);
+        game.Run("wait 2"); // launched at 100, drag brings it down to its cruising 20 to 40
+        var braked = lastBrake.GetValue(car.carEngineComponent);
+        game.Run("wait 12");
+        Assert.Equal(braked, lastBrake.GetValue(car.carEngineComponent));
+    }
+
+    [Fact]
+    public void AfterAResetDuringTheDiscoTheReactorStillTintsTheLevel()
+    {
+        using var game = new Game();
+        GameManager.Instance.testMode = true; // no units but the carriers shot here
+        game.Run("click PlayButton", "wait 0.5");
+        void Kill(GameObject prefab)
+        {
+            var carrier = Object.Instantiate(prefab).GetComponent<EnemyBehaviour>();
+            game.Run("wait 0.1");
+            carrier.ArrowHit(new Vector3(0, 4, 200), Vector3.forward);
+        }
+        Kill(NpcManager.Instance.skelentonNurseDiscoPrefab);
+        game.Run("wait 1", "click PauseButton", "wait 1", "click ReloadButton", "wait 1");
+        Kill(NpcManager.Instance.skelentonFireReactorPrefab);
+        game.Run("wait 1.5");
+
+        Assert.Equal(new Color(0.3764706f, 0.52156866f, 0.53333336f), GameObject.Find("Level").GetComponent<Renderer>().material.color);
+    }
+
+    // Starts a round with no other units and calls the lift car with the red button.
+    private static LiftCarBehaviour LiftCar(Game game)
+    {
+        GameManager.Instance.testMode = true;
+        game.Run("click PlayButton");
+        game.WaitFor(() => game.State == "Playing");
+        RedButton.Instance.ActivateReward(Vector3.zero);
+        game.Run("click RedButton");
+        return Living().OfType<LiftCarBehaviour>().Single();
     }
 
     private static int Arrows() { return EngineHost.SceneObjects.Count(g => g.activeInHierarchy && g.GetComponent<ArrowBehavior>() != null); }

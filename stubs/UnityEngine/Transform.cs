@@ -52,6 +52,12 @@ namespace UnityEngine
             return new Vector3(Divide(unrotated.x, this.localScaleValue.x), Divide(unrotated.y, this.localScaleValue.y), Divide(unrotated.z, this.localScaleValue.z));
         }
 
+        public Vector3 InverseTransformDirection(Vector3 direction)
+        {
+            var inParent = this.parentValue == null ? direction : this.parentValue.InverseTransformDirection(direction);
+            return Quaternion.Inverse(this.localRotationValue) * inParent;
+        }
+
         private static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public void Rotate(Vector3 eulers) { this.localRotationValue = this.localRotationValue * Quaternion.Euler(eulers); }
