@@ -251,10 +251,10 @@ public class EnemyBehaviour : GameCharacter, IDeadable, IElectrocutable {
 
 			if (waypoint.nextWayPoints.Length > 0)
             {
-				// For humans on non-random waypoints, distance is measured from nextWaypoint,
-				// which here is the waypoint just reached. Monster-only and bomb points are
-				// skipped. Because of <=, ties go to the later point. If every point is excluded,
-				// nextWaypoint becomes null and the destination is removed.
+				// For humans on non-random waypoints, distance is measured from the waypoint just
+				// reached. Monster-only and bomb points are skipped. Because of <=, ties go to the
+				// later point. If every point is excluded, nextWaypoint becomes null and the
+				// destination is removed.
 				if (isHuman && !waypoint.random)
                 {
 					// Head to closest point to current waypoint
@@ -262,7 +262,7 @@ public class EnemyBehaviour : GameCharacter, IDeadable, IElectrocutable {
 					float minDistnace = float.MaxValue;
 					foreach (var point in waypoint.nextWayPoints)
                     {
-						var distance = (point.transform.position - nextWaypoint.transform.position).magnitude;
+						var distance = (point.transform.position - waypoint.transform.position).magnitude;
 						if (distance <= minDistnace && !point.forMonsterOnly)
                         {
 							if (point.CointainsBomb)
@@ -276,7 +276,7 @@ public class EnemyBehaviour : GameCharacter, IDeadable, IElectrocutable {
                     }
 					nextWaypoint = closestNextWaypoint;
 				}
-				else
+				else if (Array.Exists(waypoint.nextWayPoints, point => !(isHuman && point.forMonsterOnly || !isHuman && point.forHumanOnly)))
                 {
 					// Head to any point
 					int i;
@@ -285,6 +285,12 @@ public class EnemyBehaviour : GameCharacter, IDeadable, IElectrocutable {
 						i = UnityEngine.Random.Range(0, waypoint.nextWayPoints.Length);
 						nextWaypoint = waypoint.nextWayPoints[i];
 					} while (isHuman && nextWaypoint.forMonsterOnly || !isHuman && nextWaypoint.forHumanOnly);
+				}
+				else
+				{
+					// Every point is reserved for the other kind of unit, so the destination is
+					// removed as above.
+					nextWaypoint = null;
 				}
 			}
             else

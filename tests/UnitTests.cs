@@ -51,6 +51,34 @@ public class UnitTests
     }
 
     [Fact]
+    public void AHumanWithNoRouteYetTakesTheNearestWayOnFromAWaypoint()
+    {
+        using var game = new Game();
+        GameManager.Instance.testMode = true; // no units come but the one placed here
+        game.Run("click PlayButton", "wait 0.5");
+        var human = Unit(NpcManager.Instance.personPerfab, GameObject.Find("Middle1").transform.position);
+
+        Assert.True(game.WaitFor(() => human == null, 20));
+        Assert.Equal("2", game.Text("ScoreLabel"));
+    }
+
+    [Fact]
+    public void AMonsterStopsAtAWaypointThatLeadsOnlyToHumanWays()
+    {
+        using var game = new Game();
+        GameManager.Instance.testMode = true; // no units come but the one placed here
+        game.Run("click PlayButton", "wait 0.5");
+        var point = GameObject.Find("Middle1").GetComponent<WaypointBehavior>();
+        point.nextWayPoints = new[] { GameObject.Find("HumanExit").GetComponent<WaypointBehavior>() };
+        var monster = Unit(NpcManager.Instance.skelentonMelePrefab, point.transform.position);
+        monster.nextWaypoint = point;
+
+        game.Run("wait 3");
+        Assert.Null(monster.nextWaypoint);
+        Assert.True((monster.transform.position - point.transform.position).magnitude < 10);
+    }
+
+    [Fact]
     public void KilledHumansCostFiveMoreEachTimeAndNothingDuringTheFrenzy()
     {
         using var game = new Game();
