@@ -342,7 +342,7 @@ public class GameManager : MonoBehaviour
 
         //destroy hero
         this.hero.gameObject.SetActive(false);
-        Destroy(this.hero);
+        Destroy(this.hero.gameObject);
         this.hero = null;
 
         //spawn new hero

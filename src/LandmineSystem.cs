@@ -191,14 +191,14 @@ public class LandmineSystem : MonoBehaviour
         float endTime = startTime + duration;
         while (Time.time < endTime)
         {
-            var t = ((Time.time - startTime) / duration);
-            // t runs from 0 to 1 over 0.35 s, and LerpUnclamped lets the scale follow
-            // Helper.Outback even where its value leaves that range.
-            inst.transform.localScale = Vector3.LerpUnclamped(Vector3.zero, Vector3.one, Helper.Outback(t));
             if (inst == null)
             {
                 yield break;
             }
+            var t = ((Time.time - startTime) / duration);
+            // t runs from 0 to 1 over 0.35 s, and LerpUnclamped lets the scale follow
+            // Helper.Outback even where its value leaves that range.
+            inst.transform.localScale = Vector3.LerpUnclamped(Vector3.zero, Vector3.one, Helper.Outback(t));
             yield return null;
         }
 

@@ -172,7 +172,7 @@ public class ScoreManager: MonoBehaviour
 						amount,
                         npc.transform.position,
 						.3f,
-        				combo == ComboType.Combo2x ? "+3\nCombo" : null);
+        				combo == ComboType.Combo2x ? "+" + amount.ToString() + "\nCombo" : null);
 				    this.ModifyScore(amount);
 				}
 			}
@@ -399,7 +399,8 @@ public class ScoreManager: MonoBehaviour
 		
 		if (amount > 0)
 		{
-			text = "+" + amount.ToString();
+			// Only the bare amount gets a plus sign; a custom label is shown as given.
+			text = text == amount.ToString() ? "+" + text : text;
 		}
 		else
 		{

@@ -56,7 +56,7 @@ public class SkelentonFireBehaviour : EnemyBehaviour
 
     protected override void StartedDying(KillType killType, GameObject killer = null)
     {
-        base.StartedDying(killType);
+        base.StartedDying(killType, killer);
         if (currentWarningIcon != null) Destroy(currentWarningIcon);
     }
 
