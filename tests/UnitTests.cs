@@ -39,6 +39,19 @@ public class UnitTests
     }
 
     [Fact]
+    public void SpawnPointsWithASingleWayOnSendEveryUnitThatWay()
+    {
+        using var game = new Game();
+        GameManager.Instance.testMode = GameManager.Instance.spawnOnTest = true; // spawns, and escapes don't end the round
+        var spawns = NpcManager.Instance.spawnPoints;
+        foreach (var point in spawns) point.nextWayPoints = point.nextWayPoints.Take(1).ToArray();
+        game.Run("click PlayButton", "wait 10");
+        var units = EngineHost.SceneObjects.Select(g => g.GetComponent<EnemyBehaviour>()).Where(u => u != null && u.nextWaypoint != null).ToList();
+        Assert.True(units.Count >= 3);
+        Assert.DoesNotContain(units, u => u.nextWaypoint.name.StartsWith("Middle") && u.nextWaypoint.name != "Middle0");
+    }
+
+    [Fact]
     public void AHumanReachingAnExitIsRescuedForTwo()
     {
         using var game = new Game();
