@@ -90,7 +90,11 @@ public class BonusTests
     public void TheLiftCarSetsOffFacingItsFirstTargetAndBrakesOnlyWhileSlowingFromItsLaunch()
     {
         using var game = new Game();
-        var car = LiftCar(game);
+        GameManager.Instance.testMode = true; // no other units
+        game.Run("click PlayButton", "wait 1");
+        RedButton.Instance.ActivateReward(Vector3.zero);
+        game.Run("click RedButton");
+        var car = Living().OfType<LiftCarBehaviour>().Single();
         var npc = NpcManager.Instance;
         var way = (npc.carRoutePoints[1].position - npc.spawnPoints[1].transform.position).normalized;
         Assert.True(Vector3.Dot(car.transform.forward, way) > 0.99f);
@@ -120,17 +124,6 @@ public class BonusTests
         game.Run("wait 1.5");
 
         Assert.Equal(new Color(0.3764706f, 0.52156866f, 0.53333336f), GameObject.Find("Level").GetComponent<Renderer>().material.color);
-    }
-
-    // Starts a round with no other units and calls the lift car with the red button.
-    private static LiftCarBehaviour LiftCar(Game game)
-    {
-        GameManager.Instance.testMode = true;
-        game.Run("click PlayButton");
-        game.WaitFor(() => game.State == "Playing");
-        RedButton.Instance.ActivateReward(Vector3.zero);
-        game.Run("click RedButton");
-        return Living().OfType<LiftCarBehaviour>().Single();
     }
 
     private static int Arrows() { return EngineHost.SceneObjects.Count(g => g.activeInHierarchy && g.GetComponent<ArrowBehavior>() != null); }
