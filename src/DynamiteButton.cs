@@ -54,7 +54,7 @@ public class DynamiteButton : MonoBehaviour {
 		}
 		lastClick = Time.unscaledTime;
 		if (dynamitesCountForThisGame > 0) {
-            GameObject dynamite = (GameObject)Instantiate(this.dynamitePrefab);
+            GameObject dynamite = Instantiate(this.dynamitePrefab);
 			// The dynamite spawns 5 units further along z than the throw start point.
 			dynamite.transform.position = this.dynamiteThrowStartPoint.transform.position
 				+ new Vector3 (0, 0, 5.0f);

@@ -34,7 +34,7 @@ public class ElectricParticleSystemManager : ReusablePrefabManager {
 			x = 270
 		};
         particleSystemTransform.rotation = rot;
-		StartCoroutine(AutoReleaseCoroutine(instance.gameObject));
+		StartCoroutine(AutoReleaseCoroutine(instance));
     }
 
 	private IEnumerator AutoReleaseCoroutine(GameObject gameObject)

@@ -221,7 +221,7 @@ public class MainCanvas : BaseBehaviour
 		AnimateUnsacledTime (0.5f, (t, tp) => {
 			topRect.anchoredPosition = Vector3.Lerp (fromPos, toPos, Helper.EasyOut (tp, 0.5f, 0, 1));
 		}, () => {
-			Destroy (top.gameObject);
+			Destroy (top);
 		});
 	}
 

@@ -29,7 +29,7 @@ public class MenuPadBehaviour : MonoBehaviour
 		var x = Time.unscaledTime % durationPer2PI;
 		var posY = Mathf.Sin (x * Mathf.PI * 2 / durationPer2PI) * margin;
 
-		rectTransformComponent.anchoredPosition = (Vector3)new Vector3()
+		rectTransformComponent.anchoredPosition = new Vector3()
 		{
 			x = rectTransformComponent.localPosition.x,
 			y = posY

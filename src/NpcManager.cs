@@ -159,7 +159,7 @@ public class NpcManager : MonoBehaviour
 
     public void GameReseted()
     {
-        foreach (var npc in this.livingNpc.Select(t => t).ToArray())
+        foreach (var npc in this.livingNpc.ToArray())
         {
             this.DestroyNpc(npc);
         }
@@ -351,7 +351,7 @@ public class NpcManager : MonoBehaviour
     private void Spawn(GameObject prefab, WaypointBehavior spawnPoint)
     {
         GameObject npc =
-            Instantiate(prefab) as GameObject;
+            Instantiate(prefab);
 
         npc.transform.position = spawnPoint.transform.position;
         npc.name = "Npc." + this.count;

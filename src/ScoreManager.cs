@@ -414,7 +414,7 @@ public class ScoreManager: MonoBehaviour
 	void Display3DText(string text, Vector3 location, Color flashingColor1, Color flashingColor2)
 	{
 		// A new popup object is instantiated every time; it is not drawn from a pool.
-		GameObject instace = Instantiate(simpleScoreDisplayPrefab, location, Quaternion.identity) as GameObject;
+		GameObject instace = Instantiate(simpleScoreDisplayPrefab, location, Quaternion.identity);
 		SimpleScoreDisplayBehaviour displayInstace = instace.GetComponent<SimpleScoreDisplayBehaviour>();
 		displayInstace.flashingColor1 = flashingColor1;
 		displayInstace.flashingColor2 = flashingColor2;
@@ -436,7 +436,7 @@ public class ScoreManager: MonoBehaviour
 		Vector3 away = new Vector3(1000, 1000, 1000);
 		Renderer levelRenderer = levelMesh.GetComponent<Renderer>();
 		
-		GameObject stormInst = (GameObject) Instantiate(comboX6StormPrefab);
+		GameObject stormInst = Instantiate(comboX6StormPrefab);
 		stormInst.transform.position = away;
 		audioSourceComponent.PlayOneShot(comboX6Spark, comboMaxDwellTimeEasy);
 		// Six 0.05 s steps, about 0.3 s in all. The storm alternates between the NPC and a

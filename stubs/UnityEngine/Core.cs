@@ -29,9 +29,9 @@ namespace UnityEngine
         public static void Destroy(Object obj) { EngineHost.ScheduleDestroy(obj); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return Cloner.Instantiate(original, Tuple.Create(position, rotation));
+            return (T)Cloner.Instantiate(original, Tuple.Create(position, rotation));
         }
     }
 
@@ -123,7 +123,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return this.transformValue; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return this.activeValue; } }
 
         public bool activeInHierarchy
