@@ -266,7 +266,7 @@ public class AlertBox : MonoBehaviour {
 		while (Time.unscaledTime <= endTime) {
 			float t = Helper.EasyOut (Time.unscaledTime - startTime, duration, 0f, 1f);
 			bg.localScale = new Vector3 (1f - t, 1f - t, 1f);
-			blocker.color = blocker.color = Color.Lerp (blockerVisibleColor, blockerHiddenColor, (Time.unscaledTime - startTime) / duration);
+			blocker.color = Color.Lerp (blockerVisibleColor, blockerHiddenColor, (Time.unscaledTime - startTime) / duration);
 			
 			yield return null;
 		}

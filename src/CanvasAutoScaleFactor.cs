@@ -46,7 +46,6 @@ public class CanvasAutoScaleFactor : MonoBehaviour {
 			return 0;
 		}
 		// Converts dots per inch to dots per centimetre; 326 dpi gives about 128.3.
-		float centi = inch * 0.393701f;
-		return centi;
+		return inch * 0.393701f;
 	}
 }

@@ -198,8 +198,7 @@ public class ScoreManager: MonoBehaviour
 			return;
 		}
 		
-		Vector3 toLeftExitWayPoint = leftExitWayPoint.transform.position - position;
-		float distanceToLeftExitWayPoint = toLeftExitWayPoint.magnitude;
+		float distanceToLeftExitWayPoint = (leftExitWayPoint.transform.position - position).magnitude;
 		float distanceToRightExitWayPoint = (rightExitWayPoint.transform.position - position).magnitude;
 		
 		// The nearer of the two exit waypoints is where the rescue popup appears.
