@@ -521,10 +521,10 @@ public class ScorePadController : BaseBehaviour
 			StartCoroutine(SlamLabelCoroutine(transform.Find ("NewHighScoreSticker").gameObject));
 		}
 		
-		// Adds MyApplication.TestRewardCointAmount of inventory item 3 and saves, only when that
+		// Adds MyApplication.TestRewardCointAmount coins to the inventory and saves, only when that
 		// amount is positive.
 		if (MyApplication.TestRewardCointAmount > 0) {
-			InventorySystem.Instance.Add(3, MyApplication.TestRewardCointAmount);
+			InventorySystem.Instance.Add(ItemId.Coin, MyApplication.TestRewardCointAmount);
 			InventorySystem.Instance.Save();
 		}
 		

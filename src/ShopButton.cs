@@ -52,7 +52,7 @@ public class ShopButton : BaseBehaviour
     /// </summary>
     private void UpdateNotifications()
     {
-        var cash = InventorySystem.Instance.ReadValue(3);
+        var cash = InventorySystem.Instance.ReadValue(ItemId.Coin);
         var num = 0;
         if (cash >= 40) num = 1;
         if (cash >= 70) num = 2;
@@ -123,7 +123,7 @@ public class ShopButton : BaseBehaviour
 
         FB.LogAppEvent("ShopOpens", null, new Dictionary<string, object>
         {
-            {"cash", InventorySystem.Instance.ReadValue(3).ToString()}
+            {"cash", InventorySystem.Instance.ReadValue(ItemId.Coin).ToString()}
         });
     }
 
@@ -156,7 +156,7 @@ public class ShopButton : BaseBehaviour
 
     private void InventorySystem_Instance_InventoryChanged(object sender, InventoryChangedEventArgs e)
     {
-        if (e.Field != 3) return;
+        if (e.Field != ItemId.Coin) return;
 
         UpdateNotifications();
 

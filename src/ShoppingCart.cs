@@ -104,7 +104,7 @@ public class ShoppingCart : BaseBehaviour
 
     private void InventorySystem_Instance_InventoryChanged(object sender, InventoryChangedEventArgs e)
     {
-        if (e.Field != 3) return;
+        if (e.Field != ItemId.Coin) return;
 
         UpdateView(true);
 
@@ -114,7 +114,7 @@ public class ShoppingCart : BaseBehaviour
     {
         if (!animated)
         {
-            coinText.text = InventorySystem.Instance.ReadValue(3).ToString();
+            coinText.text = InventorySystem.Instance.ReadValue(ItemId.Coin).ToString();
         }
         else
         {
@@ -130,7 +130,7 @@ public class ShoppingCart : BaseBehaviour
             }
 
             StopAllCoroutines();
-            StartCoroutine(UpdateCoroutine(currentAmount, InventorySystem.Instance.ReadValue(3)));
+            StartCoroutine(UpdateCoroutine(currentAmount, InventorySystem.Instance.ReadValue(ItemId.Coin)));
         }
     }
     
