@@ -15,15 +15,15 @@ public class CentralAudioSource : MonoBehaviour
 
     public static CentralAudioSource Instance {
         get {
-            if (CentralAudioSource._instance == null) {
-                CentralAudioSource._instance = GameObject.Find("CentralAudioSource").GetComponent<CentralAudioSource>();
+            if (_instance == null) {
+                _instance = GameObject.Find("CentralAudioSource").GetComponent<CentralAudioSource>();
             }
-            return CentralAudioSource._instance;
+            return _instance;
         }
     }
 
     // Use this for initialization
     void Start () {
-        this.AudioSource = base.GetComponent<AudioSource>();
+        this.AudioSource = GetComponent<AudioSource>();
     }
 }

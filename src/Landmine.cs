@@ -29,8 +29,8 @@ public class Landmine : MonoBehaviour
     {
         // Maps the position within each interval to one full sine cycle. With interval 1,
         // Time.time 0.25 gives π/2 and the full emmisionColorMax, while 0.75 gives black.
-        var tVar = (Time.time % interval) / interval * Mathf.PI * 2;
-        var lerpValue = (Mathf.Sin(tVar) + 1) / 2;
+        var phase = (Time.time % interval) / interval * Mathf.PI * 2;
+        var lerpValue = (Mathf.Sin(phase) + 1) / 2;
         meshMaterial.SetColor("_EmissionColor", Color.Lerp(Color.black, emmisionColorMax, lerpValue));
     }
 

@@ -25,9 +25,9 @@ public class ReactorBehaviour : BaseBehaviour
     // Use this for initialization
     void Start()
     {
-        this.innerCircle = base.GetComponentInChildren<MeshRenderer>();
+        this.innerCircle = GetComponentInChildren<MeshRenderer>();
 
-        this.rigidBodyComponent = base.GetComponent<Rigidbody>();
+        this.rigidBodyComponent = GetComponent<Rigidbody>();
         this.rigidBodyComponent.isKinematic = true;
 
         this.audioSourceComponent = GetComponent<AudioSource>();
@@ -133,7 +133,7 @@ public class ReactorBehaviour : BaseBehaviour
         this.originalPosition = Vector3.zero;
         this.rotationSpeed = 0;
         this.rigidBodyComponent.isKinematic = false;
-        base.GetComponent<Collider>().enabled = true;
+        GetComponent<Collider>().enabled = true;
 
         var renderer = this.GetComponentInChildren<Renderer>();
         renderer.material.shader = this.transparentShader;
@@ -143,16 +143,16 @@ public class ReactorBehaviour : BaseBehaviour
         startTime = Time.time;
         endTime = startTime + duration;
 
-        Color tmpColor = renderer.material.color;
+        Color fadeColor = renderer.material.color;
         while (Time.time < endTime)
         {
-            tmpColor.a = Mathf.Lerp(1.0f, 0.0f, (Time.time - startTime) / duration);
-            renderer.material.color = tmpColor;
+            fadeColor.a = Mathf.Lerp(1.0f, 0.0f, (Time.time - startTime) / duration);
+            renderer.material.color = fadeColor;
             yield return null;
         }
 			
-        tmpColor.a = 0.0f;
-        renderer.material.color = tmpColor;
+        fadeColor.a = 0.0f;
+        renderer.material.color = fadeColor;
 
         Destroy(this.gameObject);
         ObjectManager.Instance.ObjectDestroyed(this.gameObject);

@@ -437,7 +437,7 @@ public class ScoreManager: MonoBehaviour
 		
 		GameObject stormInst = Instantiate(comboX6StormPrefab);
 		stormInst.transform.position = away;
-		audioSourceComponent.PlayOneShot(comboX6Spark, comboMaxDwellTimeEasy);
+		audioSourceComponent.PlayOneShot(comboX6Spark, 1.3f);
 		// Six 0.05 s steps, about 0.3 s in all. The storm alternates between the NPC and a
 		// far-away point, and the level colour alternates too unless FenzyBonus is active.
 		for (int i = 0; i < 6; i++)

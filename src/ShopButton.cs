@@ -53,16 +53,16 @@ public class ShopButton : BaseBehaviour
     private void UpdateNotifications()
     {
         var cash = InventorySystem.Instance.ReadValue(ItemId.Coin);
-        var num = 0;
-        if (cash >= 40) num = 1;
-        if (cash >= 70) num = 2;
-        if (cash >= 90) num = 3;
-        if (num > 0)
+        var badgeCount = 0;
+        if (cash >= 40) badgeCount = 1;
+        if (cash >= 70) badgeCount = 2;
+        if (cash >= 90) badgeCount = 3;
+        if (badgeCount > 0)
         {
 
 
             transform.Find("NotificationBackground").gameObject.SetActive(true);
-            transform.Find("NotificationText").GetComponent<Text>().text = num.ToString();
+            transform.Find("NotificationText").GetComponent<Text>().text = badgeCount.ToString();
             transform.Find("NotificationText").gameObject.SetActive(true);
         }
         else

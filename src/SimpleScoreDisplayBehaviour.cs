@@ -37,7 +37,7 @@ public class SimpleScoreDisplayBehaviour : MonoBehaviour
 
         // Amount to move up in world space
         var moveUpDist = 3f;
-        var renderer = scoreAmountLabel.GetComponent<TextMesh>();
+        var textMesh = scoreAmountLabel.GetComponent<TextMesh>();
 
         var isUsingColor1 = true;
         
@@ -57,7 +57,7 @@ public class SimpleScoreDisplayBehaviour : MonoBehaviour
             // Time to switch colors?
             if (Time.time - lastColorFlipTime >= flashColorInterval)
             {
-                renderer.color = isUsingColor1 ? flashingColor2 : flashingColor1;
+                textMesh.color = isUsingColor1 ? flashingColor2 : flashingColor1;
                 isUsingColor1 = !isUsingColor1;
                 lastColorFlipTime = Time.time;
             }
