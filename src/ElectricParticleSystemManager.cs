@@ -37,10 +37,10 @@ public class ElectricParticleSystemManager : ReusablePrefabManager {
 		StartCoroutine(AutoReleaseCoroutine(instance));
     }
 
-	private IEnumerator AutoReleaseCoroutine(GameObject gameObject)
+	private IEnumerator AutoReleaseCoroutine(GameObject instance)
     {
 		yield return new WaitForSeconds(2.5f);
-		ReleaseOrDestroyInstance(gameObject);
+		ReleaseOrDestroyInstance(instance);
     }
 
 	protected override string GetNamePrefix()
