@@ -20,7 +20,7 @@ public class SimpleScoreDisplayBehaviour : MonoBehaviour
 
         var textMesh = scoreAmountLabel.GetComponent<TextMesh>();
         textMesh.text = amount;
-        scoreAmountLabel.GetComponent<TextMesh>().color = flashingColor1;
+        textMesh.color = flashingColor1;
         StartCoroutine(Animation());
     }
 
